@@ -340,7 +340,7 @@ namespace Zentevik.DpmConnectForMinoza
             Trace.LogEnter("DpmConnectForMinozaHelper", "GetAndCreateDownloadFilePath");            
 
             // Check if file should be downloaded.
-            DownloadFilter downloadFilter = (this.DeviceType == DeviceType.ZentevikRecorder) ? dpmController.DownloadFilter : this.GetSpeechAirDownloadFileSelection();
+            DownloadFilter downloadFilter = (this.DeviceType == DeviceType.DPM) ? dpmController.DownloadFilter : this.GetSpeechAirDownloadFileSelection();
             // Any filter other than EolFiles or SelectByKeyword lets every file through.
             switch (downloadFilter)
             {
@@ -354,7 +354,7 @@ namespace Zentevik.DpmConnectForMinoza
                     break;
 
                 case DownloadFilter.SelectByKeyword:
-                    string downloadFilterKeyword1 = (downloadInfo.DeviceType == DeviceType.ZentevikRecorder) ? dpmController.DownloadFilterKeyword1 : this.GetSpeechAirKeyword1();
+                    string downloadFilterKeyword1 = (downloadInfo.DeviceType == DeviceType.DPM) ? dpmController.DownloadFilterKeyword1 : this.GetSpeechAirKeyword1();
 
                     // The comparison ignores case. A file whose header cannot be read gives a null
                     // keyword, which never equals a non-null filter keyword.
@@ -366,7 +366,7 @@ namespace Zentevik.DpmConnectForMinoza
             }
 
 
-            string driveLetter = (downloadInfo.DeviceType == DeviceType.ZentevikRecorder) ? dpmController.DriveLetter : downloadInfo.DictationPath;
+            string driveLetter = (downloadInfo.DeviceType == DeviceType.DPM) ? dpmController.DriveLetter : downloadInfo.DictationPath;
 
             // Strips the drive or dictation-path prefix so the device's subfolders are kept below
             // the download directory. For example, "E:\DSS_FLDA\a.dss" with "E:" becomes

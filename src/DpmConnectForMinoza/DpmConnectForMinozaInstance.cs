@@ -11,6 +11,7 @@ using Zentevik.GALNENIA.SpeechExec;
 using Zentevik.DpmConnectForMinoza.Properties;
 using PIA.DpmCtrlLib;
 using PSP.SpeechAir.SDK;
+using Trace = Zentevik.GALNENIA.SpeechExec.Trace;
 
 
 namespace Zentevik.DpmConnectForMinoza

@@ -66,6 +66,12 @@ namespace Zentevik.DpmConnectForMinoza
 					return;
 				}
 
+				// RegistryManager only opens the settings key, so it is created here before anything
+				// reads or saves a setting.
+				using (Registry.CurrentUser.CreateSubKey(DpmConnectForMinozaRootRegistryKey))
+				{
+				}
+
 				// The UI culture is set before InitializeUI so that resources and the notify icon
 				// are loaded in the chosen language.
 				CultureInfo cultureInfo = appContext.RunningInstance.GetUICultureInfo(new RegistryManager());

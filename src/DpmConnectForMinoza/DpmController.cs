@@ -30,6 +30,19 @@ namespace Zentevik.DpmConnectForMinoza
 			Trace.LogEnter(GetType().Name, MethodBase.GetCurrentMethod().Name);
 		}
 
+		/// <summary>
+		/// Keeps the control, hooks the device handlers to its events and starts it.
+		/// </summary>
+		public void Initialize(DPMControlClass dpmControl)
+		{
+			Trace.LogEnter(GetType().Name, MethodBase.GetCurrentMethod().Name);
+
+			_dpmControl = dpmControl;
+			_dpmControl.DeviceReady += OnDeviceReady;
+			_dpmControl.DeviceDisconnected += OnDeviceDisconnected;
+			_dpmControl.Start();
+		}
+
 		public void OnDeviceReady(int deviceId)
 		{
 			Trace.LogEnter(GetType().Name, MethodBase.GetCurrentMethod().Name, "{0}", deviceId);

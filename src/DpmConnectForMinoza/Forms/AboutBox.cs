@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Zentevik.DpmConnectForMinoza;
 using Zentevik.DpmConnectForMinoza.Properties;
 using Zentevik.GALNENIA.SpeechExec;
+using Trace = Zentevik.GALNENIA.SpeechExec.Trace;
 
 namespace Zentevik.DpmConnectForMinoza.Forms
 {
