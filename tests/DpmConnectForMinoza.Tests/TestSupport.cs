@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -23,7 +24,7 @@ namespace DpmConnectForMinoza.Tests
     {
         protected readonly string Root = "/tmp/dpmtest-" + Guid.NewGuid().ToString("N");
         protected readonly List<string> Balloons = new List<string>();
-        private readonly List<IDisposable> _disposables = new List<IDisposable>();
+        private readonly List<Action> _cleanups = new List<Action>();
 
         protected TestBase()
         {
@@ -77,24 +78,43 @@ namespace DpmConnectForMinoza.Tests
             Directory.Move(Real(name + ".staging"), Real(name));
         }
 
-        protected T Track<T>(T disposable) where T : IDisposable
-        {
-            _disposables.Add(disposable);
-            return disposable;
-        }
-
         /// <summary>
         /// An instance as the program makes it, reporting to this test inline on the worker thread.
         /// </summary>
         internal DpmConnectForMinozaInstance CreateInstance(DpmConnectForMinozaHelper helper, List<DownloadStateArgs> states = null)
         {
-            var instance = Track(new DpmConnectForMinozaInstance(helper) { SynchronizationContext = new InlineContext() });
+            var instance = new DpmConnectForMinozaInstance(helper) { SynchronizationContext = new InlineContext() };
+            _cleanups.Add(instance.Dispose);
             instance.DisplayBalloonTip += (text, icon) => { lock (Balloons) Balloons.Add(icon + ": " + text); };
             if (states != null)
             {
                 instance.DownloadStateChanged += (sender, args) => states.Add(args);
             }
             return instance;
+        }
+
+        /// <summary>
+        /// The tray context as the program makes it, on the UI thread of this test.
+        /// </summary>
+        internal DpmConnectAppContext CreateContext(DpmConnectForMinozaHelper helper)
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var context = new DpmConnectAppContext(helper);
+            _cleanups.Add(() => { context.ExitThread(); context.RunningInstance.Dispose(); });
+            return context;
+        }
+
+        internal static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+
+        internal static string LogText()
+        {
+            using (var reader = new StreamReader(new FileStream(Zentevik.GALNENIA.SpeechExec.Trace.LogFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         /// <summary>
@@ -147,8 +167,25 @@ namespace DpmConnectForMinoza.Tests
 
         public virtual void Dispose()
         {
-            _disposables.ForEach(d => d.Dispose());
+            _cleanups.ForEach(cleanup => cleanup());
+            foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
+            {
+                form.Dispose();
+            }
             try { Directory.Delete(Root, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// Records the errors that the program would show in a message box.
+    /// </summary>
+    internal class RecordingHelper : DpmConnectForMinozaHelper
+    {
+        internal readonly List<string> Errors = new List<string>();
+
+        internal override void ShowError(string errorMessage)
+        {
+            Errors.Add(errorMessage);
         }
     }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 using Zentevik.GALNENIA.SpeechExec;
 
@@ -16,11 +15,7 @@ namespace DpmConnectForMinoza.Tests
             Trace.LogError("failed " + marker, new InvalidOperationException("boom"));
             Trace.LogDebug("braces {0} stay " + marker);
 
-            string[] lines;
-            using (var reader = new StreamReader(new FileStream(Trace.LogFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            {
-                lines = reader.ReadToEnd().Split(new[] { "\r\n" }, StringSplitOptions.None);
-            }
+            string[] lines = TestBase.LogText().Split(new[] { "\r\n" }, StringSplitOptions.None);
             Assert.Contains(lines, l => l.Contains(" - START "));
             Assert.Contains(lines, l => l.EndsWith("ENTER TraceTests.Method(" + marker + ", 7)"));
             Assert.Contains(lines, l => l.Contains("ERROR failed " + marker + " System.InvalidOperationException: boom"));
