@@ -16,6 +16,18 @@ namespace DpmConnectForMinoza.Tests
             return string.Join(" ", Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
         }
 
+        /// <summary>
+        /// An instance watching for a SpeechAir whose settings page was already shown once.
+        /// </summary>
+        private DpmConnectForMinozaInstance WatchSpeechAir()
+        {
+            SetSetting("DownloadPath", Unc("dl"));
+            SetSetting("SpeechAirSettingsTabShown", "True");
+            var instance = CreateInstance(new RecordingHelper());
+            Assert.True(instance.InitializeSpeechAirControl());
+            return instance;
+        }
+
         [Fact]
         public void FirstConnectShowsTheSpeechAirPageAndOkDownloads()
         {
@@ -53,13 +65,10 @@ namespace DpmConnectForMinoza.Tests
         [InlineData("True", true)]
         public void OnceThePageWasShownItComesOnlyWhenAskedFor(string showSettingsPageBeforeDownload, bool settingsShown)
         {
-            SetSetting("DownloadPath", Unc("dl"));
-            SetSetting("SpeechAirSettingsTabShown", "True");
             SetSetting("SpeechAirShowSettingsPageBeforeDownload", showSettingsPageBeforeDownload);
-            var instance = CreateInstance(new RecordingHelper());
+            var instance = WatchSpeechAir();
             bool shown = false;
             instance.ShowSpeechAirSettings += () => shown = true;
-            Assert.True(instance.InitializeSpeechAirControl());
             WriteDictation(Path.Combine(Stage("speechair", SpeechAirIni), "A.dss"), 0, 5, 1, "", "", "");
 
             Connect("speechair");
@@ -72,12 +81,9 @@ namespace DpmConnectForMinoza.Tests
         [Fact]
         public void TheKeywordSelectionFromTheSettingsApplies()
         {
-            SetSetting("DownloadPath", Unc("dl"));
-            SetSetting("SpeechAirSettingsTabShown", "True");
             SetSetting("SpeechAirDownloadFileSelection", "SelectByKeyword");
             SetSetting("SpeechAirKeyword1", "smith");
-            var instance = CreateInstance(new RecordingHelper());
-            Assert.True(instance.InitializeSpeechAirControl());
+            WatchSpeechAir();
             string folder = Stage("speechair", SpeechAirIni);
             WriteDictation(Path.Combine(folder, "A.dss"), 1, 5, 1, "SMITH", "", "");
             WriteDictation(Path.Combine(folder, "B.dss"), 1, 5, 1, "Jones", "", "");
@@ -92,11 +98,8 @@ namespace DpmConnectForMinoza.Tests
         [Fact]
         public void DeleteAfterDownloadRemovesDictationsAndTheirCompanionFiles()
         {
-            SetSetting("DownloadPath", Unc("dl"));
-            SetSetting("SpeechAirSettingsTabShown", "True");
             SetSetting("SpeechAirDeleteFilesAfterDownload", "True");
-            var instance = CreateInstance(new RecordingHelper());
-            Assert.True(instance.InitializeSpeechAirControl());
+            WatchSpeechAir();
             string folder = Stage("speechair", SpeechAirIni);
             WriteDictation(Path.Combine(folder, "A.dss"), 0, 5, 1, "", "", "");
             File.WriteAllText(Path.Combine(folder, "A.dss.xml"), "<Dictation />");
