@@ -45,10 +45,14 @@ namespace DpmConnectForMinoza.Tests
             return looped;
         }
 
+        private static T Field<T>(DpmConnectAppContext context, string name)
+        {
+            return (T)typeof(DpmConnectAppContext).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context);
+        }
+
         private static Menu.MenuItemCollection MenuItems(DpmConnectAppContext context)
         {
-            var menu = (ContextMenu)typeof(DpmConnectAppContext).GetField("_contextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context);
-            return menu.MenuItems;
+            return Field<ContextMenu>(context, "_contextMenu").MenuItems;
         }
 
         [Fact]
@@ -80,7 +84,7 @@ namespace DpmConnectForMinoza.Tests
 
             Assert.True(first.IsFirst);
             Assert.Empty(helper.Errors);
-            Assert.Null(typeof(DpmConnectAppContext).GetField("_notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context));
+            Assert.Null(Field<NotifyIcon>(context, "_notifyIcon"));
         }
 
         [Fact]
@@ -134,8 +138,7 @@ namespace DpmConnectForMinoza.Tests
 
             foreach (var tray in new[] { context, otherContext })
             {
-                var icon = (NotifyIcon)typeof(DpmConnectAppContext).GetField("_notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tray);
-                Assert.False(icon.Visible);
+                Assert.False(Field<NotifyIcon>(tray, "_notifyIcon").Visible);
             }
         }
 
@@ -244,20 +247,21 @@ namespace DpmConnectForMinoza.Tests
             context.ShowSettings(false);
             var settings = Application.OpenForms.OfType<FrmSettings>().Single();
             var error = Find<Label>(settings, "lblManualPathError");
+            var ok = (Button)settings.AcceptButton;
 
             Find<RadioButton>(settings, "radDownloadManual").Checked = true;
             Find<TextBox>(settings, "txtManualPath").Text = Real("with/slash");
             Assert.True(error.Visible);
-            Assert.False(settings.AcceptButton is Button && ((Button)settings.AcceptButton).Enabled);
+            Assert.False(ok.Enabled);
 
             Find<TextBox>(settings, "txtManualPath").Text = Unc("dl");
             Assert.False(error.Visible);
-            Assert.True(((Button)settings.AcceptButton).Enabled);
+            Assert.True(ok.Enabled);
 
             Find<TextBox>(settings, "txtManualPath").Text = Real("with/slash");
             Find<RadioButton>(settings, "radDownloadAuto").Checked = true;
             Assert.False(error.Visible);
-            Assert.True(((Button)settings.AcceptButton).Enabled);
+            Assert.True(ok.Enabled);
         }
 
         [Fact]
