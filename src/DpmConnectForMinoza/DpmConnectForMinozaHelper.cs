@@ -734,16 +734,14 @@ namespace Zentevik.DpmConnectForMinoza
                 return false;
             }
 
+            // A folder created here for the probe is deleted in finally, after the probe file.
+            bool deleteDirectory = false;
             if (!this.IsDirectoryExists(fullPath))
             {
                 try
                 {
                     this.CreateDirectory(fullPath);
-
-                    if (!keepDirectoryAfterCreation)
-                    {
-                        this.DeleteDirectory(fullPath);
-                    }
+                    deleteDirectory = !keepDirectoryAfterCreation;
                 }
                 catch
                 {
@@ -776,6 +774,11 @@ namespace Zentevik.DpmConnectForMinoza
                     File.Delete(uniqueFileName);
                 }
                 catch { }
+
+                if (deleteDirectory)
+                {
+                    this.DeleteDirectory(fullPath);
+                }
             }
         }
 

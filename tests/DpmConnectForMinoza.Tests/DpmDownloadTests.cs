@@ -143,6 +143,10 @@ namespace DpmConnectForMinoza.Tests
             instance.Download(new DownloadInfo { DeviceType = DeviceType.DPM, CurrentUICulture = CultureInfo.CurrentUICulture });
             Assert.True(HasBalloon("Error: Error: Download is not possible because download folder " + Unc("afile\\dl") + " is not accessible."));
             Assert.True(File.Exists(Real("dpm/A.dss")));
+
+            // A folder created only for the check is probed, then removed.
+            Assert.True(new DpmConnectForMinozaHelper().IsDirectoryWritable(Real("probe"), false));
+            Assert.False(Directory.Exists(Real("probe")));
         }
 
         [Fact]
