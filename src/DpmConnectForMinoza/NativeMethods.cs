@@ -74,7 +74,7 @@ namespace Zentevik.DpmConnectForMinoza
 			       		szKeyword5String = new byte[NativeMethods.Dpm2HeaderOtherSize],
 			       		szUserString1 = new byte[NativeMethods.Dpm2HeaderOtherSize],
 			       		szUserString2 = new byte[NativeMethods.Dpm2HeaderOtherSize],
-			       		dwSize = 488
+			       		dwSize = (uint)Marshal.SizeOf(typeof(NativeMethods.Dpm2Header))
 			       	};
 		}
 
