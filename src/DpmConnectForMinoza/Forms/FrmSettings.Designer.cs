@@ -241,7 +241,7 @@ namespace Zentevik.DpmConnectForMinoza.Forms
             // 
             resources.ApplyResources(this.btnHelp, "btnHelp");
             this.btnHelp.BackColor = System.Drawing.SystemColors.ButtonFace;
-            this.btnHelp.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btnHelp.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btnHelp.ForeColor = System.Drawing.Color.FromArgb(42, 90, 125);
             this.btnHelp.Name = "btnHelp";
             this.btnHelp.UseVisualStyleBackColor = false;
