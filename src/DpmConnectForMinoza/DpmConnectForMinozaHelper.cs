@@ -611,7 +611,7 @@ namespace Zentevik.DpmConnectForMinoza
                 foreach (string folderPath in this.GetSubFoldersFromFolder(rootDirectory))
                 {
                     // Add all dictations from sub-folder
-                    fileNameResults.AddRange(this.GetDictationsToDownload(folderPath, true));
+                    fileNameResults.AddRange(this.GetDictationsToDownload(folderPath, false));
                 }
             }
 
