@@ -380,6 +380,16 @@ namespace Zentevik.DpmConnectForMinoza
             catch
             {
             }
+            try
+            {
+                if (_settingsDialog != null)
+                {
+                    _settingsDialog.Dispose();
+                }
+            }
+            catch
+            {
+            }
         }
         #endregion
     }
