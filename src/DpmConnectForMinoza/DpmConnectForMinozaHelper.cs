@@ -128,14 +128,14 @@ namespace Zentevik.DpmConnectForMinoza
                 XPathNavigator navigator = xpathDocument.CreateNavigator();
 
                 const string XPathToFolderNodes = "/Profile/AuthorInformation/FolderDesign/FolderList/Folder";
-                XPathNodeIterator folderieterator = navigator.Select(XPathToFolderNodes);
+                XPathNodeIterator folderIterator = navigator.Select(XPathToFolderNodes);
 
-                if (folderieterator != null)
+                if (folderIterator != null)
                 {
-                    while (folderieterator.MoveNext())
+                    while (folderIterator.MoveNext())
                     {
                         // Check if this folder should be selected for download
-                        XPathNavigator currentFolderNode = folderieterator.Current;
+                        XPathNavigator currentFolderNode = folderIterator.Current;
 
                         string parentFolderType = GetAttributeValueSafe(currentFolderNode, "parent");
 
@@ -166,7 +166,7 @@ namespace Zentevik.DpmConnectForMinoza
             }
             catch (Exception ex)
             {
-                Trace.LogError("DpmConnectForMinozaHelperForMinoza.GetDownloadTargetFolderFromUserXml FAILED!", ex);
+                Trace.LogError("DpmConnectForMinozaHelper.GetDownloadTargetFolderFromUserXml FAILED!", ex);
             }
             finally
             {
@@ -727,7 +727,7 @@ namespace Zentevik.DpmConnectForMinoza
 
         internal virtual bool IsDirectoryWritable(string fullPath, bool keepDirectoryAfterCreation = true)
         {
-            Trace.LogEnter("DpmConnectForMinozaHelper", "IdDirectoryWritable");
+            Trace.LogEnter("DpmConnectForMinozaHelper", "IsDirectoryWritable");
 
             if (string.IsNullOrEmpty(fullPath))
             {
