@@ -885,7 +885,7 @@ namespace Zentevik.DpmConnectForMinoza
                 NativeMethods.Dpm2Header? dpm2Header = NativeMethods.I.ReadDpm2Header(dpm2FilePath);
                 if (dpm2Header.HasValue)
                 {
-                    return ByteArrayToString(dpm2Header.Value.szKeyword1String, 30) ;
+                    return ByteArrayToString(dpm2Header.Value.szKeyword1String, NativeMethods.Dpm2HeaderOtherSize);
                 }
             }
             catch { }
@@ -932,7 +932,7 @@ namespace Zentevik.DpmConnectForMinoza
                 }
                 catch
                 {
-                    charArray[counter] = Convert.ToChar(32);
+                    charArray[counter] = ' ';
                 }
             }
             return new string(charArray, 0, length);
@@ -1017,7 +1017,7 @@ namespace Zentevik.DpmConnectForMinoza
 
                             // Write keyWord 5
                             finalDSSStreamWriter.Seek(798, SeekOrigin.Begin);
-                            finalDSSStreamWriter.Write(originalSpsDPMHeader.Value.szKeyword5String, 0, 30);
+                            finalDSSStreamWriter.Write(originalSpsDPMHeader.Value.szKeyword5String, 0, NativeMethods.Dpm2HeaderOtherSize);
                         }
 
                         // Write index info
@@ -1146,7 +1146,7 @@ namespace Zentevik.DpmConnectForMinoza
 
                             // Write keyWord 5
                             finalDS2StreamWriter.Seek(898, SeekOrigin.Begin);
-                            finalDS2StreamWriter.Write(originalSpsDPMHeader.Value.szKeyword5String, 0, 30);
+                            finalDS2StreamWriter.Write(originalSpsDPMHeader.Value.szKeyword5String, 0, NativeMethods.Dpm2HeaderOtherSize);
                         }
 
                         // Write index info
@@ -1297,7 +1297,7 @@ namespace Zentevik.DpmConnectForMinoza
 
             for (int counter = 0; counter < buffer.Length; counter++)
             {
-                if (buffer[counter] != Convert.ToByte(0xFF))
+                if (buffer[counter] != 0xFF)
                 {
                     return false;
                 }
