@@ -48,7 +48,7 @@ namespace Zentevik.DpmConnectForMinoza
 		private IDpmController _dpmController;
 		private DpmConnectForMinozaHelper _helper;
 
-		private SpeechAirControl _SpeechAirControl;
+		private SpeechAirControl _speechAirControl;
         /// <summary>
         /// Guards the check-and-set of IsDownloadRunning and IsDownloadAborted so a DPM and a
         /// SpeechAir connect cannot both start a download.
@@ -221,18 +221,18 @@ namespace Zentevik.DpmConnectForMinoza
         {
             try
             {
-                // On failure _SpeechAirControl may stay null; the about-box methods read it
+                // On failure _speechAirControl may stay null; the about-box methods read it
                 // without a null check.
-                _SpeechAirControl = new SpeechAirControl();
-                _SpeechAirControl.Initialize(SpeechAirControlMode.Default);
+                _speechAirControl = new SpeechAirControl();
+                _speechAirControl.Initialize(SpeechAirControlMode.Default);
             }
             catch (Exception ex)
             {
                 Trace.LogError(ex);
-                _helper.ShowError(string.Format(Resources.ErrorCouldNotInitializeSpeechAirControl));
+                _helper.ShowError(Resources.ErrorCouldNotInitializeSpeechAirControl);
                 return false;
             }
-            _SpeechAirControl.DeviceConnected += SpeechAirDeviceConnected;
+            _speechAirControl.DeviceConnected += SpeechAirDeviceConnected;
             return true;
         }
 
@@ -244,7 +244,7 @@ namespace Zentevik.DpmConnectForMinoza
         {
             if (device == null)
             {
-                device = _SpeechAirControl.ConnectedDevice;
+                device = _speechAirControl.ConnectedDevice;
             }
 
             // Only one download at a time: a second request while one runs, or after an abort, is
@@ -422,7 +422,7 @@ namespace Zentevik.DpmConnectForMinoza
 			StringBuilder errorDictationList = new StringBuilder();
 			// Counts failed files; only the first three are listed by name, the fourth adds "...",
 			// later ones are only counted. E.g. 5 failures list 3 names plus "...".
-			int file = 0;
+			int failedFileCount = 0;
 			try
 			{
 				foreach (string dpmDictation in dpmDictations)
@@ -501,15 +501,15 @@ namespace Zentevik.DpmConnectForMinoza
 						{
 							Trace.LogError("DpmConnectForMinozaInstance.StartCopyFromDevice ERROR:", ex);
 
-							if (file < 3)
+							if (failedFileCount < 3)
 							{
 								errorDictationList.Append(Environment.NewLine + " " + _helper.GetFilePathWithEllipsis(dpmDictation));
 							}
-							else if (file == 3)
+							else if (failedFileCount == 3)
 							{
 								errorDictationList.Append(Environment.NewLine + " ...");
 							}
-							++file;
+							++failedFileCount;
 
 							RaiseDownloadProgressSynchronized(new DownloadFileFailedArgs());
 						}
@@ -615,12 +615,12 @@ namespace Zentevik.DpmConnectForMinoza
 			string serialNumber = "-";
 			try
 			{
-				if (_SpeechAirControl.ConnectedDevice != null)
+				if (_speechAirControl.ConnectedDevice != null)
 				{
 					// currently only the SpeechAir 1100 exists
 					productName = "SPA 1100";
-					serialNumber = _SpeechAirControl.ConnectedDevice.SerialNumber;
-					firmwareVersion = _SpeechAirControl.ConnectedDevice.SpeechAirOSConfiguration.Firmware.Version;
+					serialNumber = _speechAirControl.ConnectedDevice.SerialNumber;
+					firmwareVersion = _speechAirControl.ConnectedDevice.SpeechAirOSConfiguration.Firmware.Version;
 				}
 			}
 			catch (Exception ex)
@@ -641,7 +641,7 @@ namespace Zentevik.DpmConnectForMinoza
 			Trace.LogEnter("DpmConnectForMinozaInstance", "GetDpmInfoForAboutBox");
 			// DPM info alone when no SpeechAir is connected; both, separated by a blank line, when
 			// both devices are present.
-			if (_SpeechAirControl.ConnectedDevice == null)
+			if (_speechAirControl.ConnectedDevice == null)
 			{
 				return _dpmController.GetDpmInfoForAboutBox();
 			}
