@@ -70,7 +70,7 @@ namespace Zentevik.DpmConnectForMinoza.Forms
             resources.ApplyResources(this.tcSettings, "tcSettings");
             this.tcSettings.Name = "tcSettings";
             this.tcSettings.SelectedIndex = 0;
-            this.tcSettings.SelectedIndexChanged += new System.EventHandler(this.tabControl1_SelectedIndexChanged);
+            this.tcSettings.SelectedIndexChanged += new System.EventHandler(this.tcSettings_SelectedIndexChanged);
             // 
             // tpDownloadFolder
             // 

@@ -35,7 +35,7 @@ namespace Zentevik.DpmConnectForMinoza.Forms
         /// <summary>
         /// The method to invoke when the user closes the dialog using the OK button.
         /// </summary>
-        private Action _OnOKPressed = () => { };
+        private Action _onOKPressed = () => { };
 
         /// <summary>
         /// The method to invoke when the user closes the dialog using the OK button.
@@ -44,13 +44,13 @@ namespace Zentevik.DpmConnectForMinoza.Forms
         {
             get
             {
-                return _OnOKPressed;
+                return _onOKPressed;
             }
             set
             {
                 // A null value is replaced with a no-op, so btnOK_Click can always invoke the
                 // callback without checking it.
-                _OnOKPressed = value ?? (() => { });
+                _onOKPressed = value ?? (() => { });
             }
         }
 
@@ -304,7 +304,7 @@ namespace Zentevik.DpmConnectForMinoza.Forms
         /// </summary>
         /// <param name="sender">The event sender.</param>
         /// <param name="e">The event arguments.</param>
-        private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
+        private void tcSettings_SelectedIndexChanged(object sender, EventArgs e)
         {
             // This records the first visit to the SpeechAir tab and writes the flag only while the
             // helper reports it unset.
