@@ -56,7 +56,7 @@ namespace Zentevik.DpmConnectForMinoza
 
         internal virtual Mutex CreateMutex(string mutexName, out bool newCreated)
         {
-            Trace.LogEnter("DpmConnectForMinozaHelper", "Mutex");
+            Trace.LogEnter("DpmConnectForMinozaHelper", "CreateMutex");
             // initiallyOwned is true, so when newCreated is true the caller holds the mutex and
             // must release it.
             return new Mutex(true, mutexName, out newCreated);
@@ -878,7 +878,7 @@ namespace Zentevik.DpmConnectForMinoza
 
         internal virtual string GetKeyword1Value(string dpm2FilePath)
         {
-            Trace.LogEnter("DpmConnectForMinozaHelper", "ReadDpm2Header", "{0}", dpm2FilePath);
+            Trace.LogEnter("DpmConnectForMinozaHelper", "GetKeyword1Value", "{0}", dpm2FilePath);
 
             try
             {
@@ -895,7 +895,7 @@ namespace Zentevik.DpmConnectForMinoza
 
         internal virtual bool GetEolValue(string dpm2FilePath)
         {
-            Trace.LogEnter("DpmConnectForMinozaHelper", "ReadDpm2Header", "{0}", dpm2FilePath);
+            Trace.LogEnter("DpmConnectForMinozaHelper", "GetEolValue", "{0}", dpm2FilePath);
 
             try
             {

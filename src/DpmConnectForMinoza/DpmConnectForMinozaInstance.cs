@@ -638,7 +638,7 @@ namespace Zentevik.DpmConnectForMinoza
 		/// <returns>Device info for the About Box.</returns>
 		internal virtual string GetDeviceInfoForAboutBox()
 		{
-			Trace.LogEnter("DpmConnectForMinozaInstance", "GetDpmInfoForAboutBox");
+			Trace.LogEnter("DpmConnectForMinozaInstance", "GetDeviceInfoForAboutBox");
 			// DPM info alone when no SpeechAir is connected; both, separated by a blank line, when
 			// both devices are present.
 			if (_speechAirControl.ConnectedDevice == null)

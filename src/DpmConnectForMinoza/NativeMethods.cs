@@ -80,7 +80,7 @@ namespace Zentevik.DpmConnectForMinoza
 
 		internal virtual Dpm2Header? ReadDpm2Header(string dpm2FilePath)
 		{
-			Trace.LogEnter("SPCAPIWrapper", "ReadDpm2Header", "{0}", dpm2FilePath);
+			Trace.LogEnter("NativeMethods", "ReadDpm2Header", "{0}", dpm2FilePath);
 
 			var dpmHeader = CreateEmptyDpm2Header();
 			var result = NativeMethods.SMSPCReadDPM2Header(dpm2FilePath, ref dpmHeader);
@@ -93,7 +93,7 @@ namespace Zentevik.DpmConnectForMinoza
 
 		internal virtual void WriteEolInDpm2Header(string dpm2FilePath)
 		{
-			Trace.LogEnter("SPCAPIWrapper", "WriteEolInDpm2Header", "{0}", dpm2FilePath);
+			Trace.LogEnter("NativeMethods", "WriteEolInDpm2Header", "{0}", dpm2FilePath);
 
 			var dpmHeader = CreateEmptyDpm2Header();
 			var result = NativeMethods.SMSPCReadDPM2Header(dpm2FilePath, ref dpmHeader);
