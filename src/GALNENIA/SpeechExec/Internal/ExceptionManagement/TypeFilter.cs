@@ -25,4 +25,4 @@ namespace Zentevik.GALNENIA.SpeechExec.Internal.ExceptionManagement
             get { return this.types; }
         }
     } // public class TypeFilter
-} // namespace Zentevik.PSP.SpeechExec.Internal.ExceptionManagement
+} // namespace Zentevik.GALNENIA.SpeechExec.Internal.ExceptionManagement

@@ -28,4 +28,4 @@ namespace Zentevik.GALNENIA.SpeechExec.Internal.ExceptionManagement
             set { this.classType = value; }
         }
     } // public class TypeInfo
-} // End of namespace Zentevik.PSP.SpeechExec.Internal.ExceptionManagement
+} // End of namespace Zentevik.GALNENIA.SpeechExec.Internal.ExceptionManagement
