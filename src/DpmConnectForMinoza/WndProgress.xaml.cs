@@ -82,7 +82,7 @@ namespace Zentevik.DpmConnectForMinoza
         public void Increment()
         {
             _progressBar.Value++;
-            _window.TaskbarItemInfo.ProgressValue = _progressBar.Maximum > 0 ? _progressBar.Value / _progressBar.Maximum : 0;
+            _window.TaskbarItemInfo.ProgressValue = _progressBar.Value / _progressBar.Maximum;
         }
 
         public void SetErrorTaskbarProgressState()
